@@ -297,7 +297,7 @@ public class BalanceController : MonoBehaviour
 
     public void OnInternetConnected(bool bConnected)
     {
-        if (bConnected)
+        if (!bConnected)
             return;
 
         // cloud save state check
@@ -759,6 +759,7 @@ public class BalanceController : MonoBehaviour
 
     public void InitCloudSync()
     {
+        GoogleSyncDataWithCloud(SYNC_TYPE.GAME_START);
     }
 
     public void SaveSyncTimingCheckNumbers()
@@ -1608,9 +1609,9 @@ public class BalanceController : MonoBehaviour
             System.DateTime dtHour = new System.DateTime(dtDate.Year, dtDate.Month, dtDate.Day, dtDate.Hour, 0, 0);
             System.DateTime dtCurHour = new System.DateTime(dtCurTime.Year, dtCurTime.Month, dtCurTime.Day, dtCurTime.Hour, 0, 0);
             differenceDate = dtCurHour.Subtract(dtHour);
-            if (differenceDate.Hours > 0)
+            if (differenceDate.TotalHours > 0)
             {
-                m_SaveData.m_iStamina += differenceDate.Hours * REGEN_STAMINA_PER_HOUR;
+                m_SaveData.m_iStamina += (int)differenceDate.TotalHours * REGEN_STAMINA_PER_HOUR;
                 if (m_SaveData.m_iStamina > MAX_STAMINA)
                 {
                     m_SaveData.m_iStamina = MAX_STAMINA;

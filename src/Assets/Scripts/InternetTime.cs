@@ -1,0 +1,7 @@
+public static class InternetTime
+{
+    public static System.DateTime UTCGetTime()
+    {
+        return System.DateTime.UtcNow;
+    }
+}
