@@ -2,8 +2,9 @@
 // then pauses and resumes the application, and prints what the game holds.
 using UnityEngine;
 
+Debug.Log("== Awake");
 BalanceController balance = BalanceController.Instance;
-Debug.Log("== Awake : level " + BalanceController.SyncData.iLevel + ", stamina " + BalanceController.SaveData.m_iStamina);
+Debug.Log("level " + BalanceController.SyncData.iLevel + ", stamina " + BalanceController.SaveData.m_iStamina + ", REV " + BalanceController.SyncData.iRev);
 
 Debug.Log("== Start");
 balance.gameObject.SendMessage("Start");
@@ -12,6 +13,7 @@ Debug.Log("== Update x 3");
 Time.deltaTime = 0.5f;
 for (int i = 0; i < 3; ++i)
     balance.gameObject.SendMessage("Update");
+Debug.Log("next stamina regen in " + (int)balance.m_fChangeTitleTimer + " s");
 
 Debug.Log("== OnApplicationPause(true), OnApplicationPause(false)");
 balance.gameObject.SendMessage("OnApplicationPause", true);

@@ -79,7 +79,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value = null)
         {
-            foreach (Component component in m_vComponents.ToArray())
+            foreach (Component component in m_vComponents)
                 CallMethod(component, methodName, value);
         }
 
@@ -126,7 +126,7 @@ namespace UnityEngine
         // max is excluded.
         public static int Range(int min, int max)
         {
-            return min < max ? m_Random.Next(min, max) : min;
+            return m_Random.Next(min, max);
         }
 
         // min and max are both included.
