@@ -22,6 +22,17 @@ public class BalanceControllerTests
         Assert.True(MainController.GetInstance().m_bSynced);
         Assert.Equal(BalanceController.SYNC_STATUS.IDLE, balance.m_eSyncStatus);
         Assert.Equal(1, Save.m_iSyncRev);
+
+        balance.SyncCoin(500, true);
+        balance = World.Start(false, false);
+        Assert.Equal(500, Save.m_iGold);
+        Assert.Equal(BalanceController.SYNC_STATUS.IDLE, balance.m_eSyncStatus);
+
+        // A new game started offline is kept too.
+        balance = World.Start(true, true, false);
+        balance.SyncCoin(500, true);
+        World.Start(false, false);
+        Assert.Equal(500, Save.m_iGold);
     }
 
     // Job 2
@@ -173,6 +184,8 @@ public class BalanceControllerTests
         Assert.Equal(1300, balance.GetStarCounts());
         Assert.Equal(1300, Save.m_iTotalStars);
         Assert.Equal(0, Save.m_iGold);
+        Assert.False(balance.ExchangeStarPrice(2));
+        Assert.Equal(0, Save.m_iGold);
 
         Assert.True(balance.SpendStar());
         Assert.Equal(300, balance.GetStarCounts());
@@ -214,6 +227,9 @@ public class BalanceControllerTests
         Assert.Equal(LevelScript.GetInstance().m_vLevels[BalanceController.MAX_LEVEL].m_lExp, Save.m_lExp);
         Assert.Equal(1.0f, balance.GetExpRatio());
         Assert.Equal(0, balance.SyncExpTime(10));
+
+        World.Start(false, true);
+        Assert.Equal(BalanceController.MAX_LEVEL, Sync.iLevel);
     }
 
     // Job 9
@@ -288,12 +304,20 @@ public class BalanceControllerTests
     public void Avatars_AllOwned_GiveAchievementsAndDrawOnlyOwnedOnes()
     {
         BalanceController balance = World.Start();
-        for (int i = 1; i < BalanceController.MAX_PLAYER; ++i)
+        for (int i = 1; i < BalanceController.MAX_PLAYER - 1; ++i)
             balance.LevelupPlayer(i);
 
         Assert.True(balance.m_bHasPiggyBank);
         Assert.True(AchievementController.GetInstance().m_baAchievements[(int)AchievementController.ACHIEVEMENT.JADE]);
         Assert.False(AchievementController.GetInstance().m_baAchievements[(int)AchievementController.ACHIEVEMENT.GOLD]);
+
+        // 29 avatars, one of them two ranks up: the 30th makes 32 stars.
+        balance.m_baPlayers[1] = '\x3';
+        balance.SaveSyncEquipData();
+        balance.LevelupPlayer(BalanceController.MAX_PLAYER - 1);
+        Assert.True(AchievementController.GetInstance().m_baAchievements[(int)AchievementController.ACHIEVEMENT.GOLD]);
+        Assert.False(AchievementController.GetInstance().m_baAchievements[(int)AchievementController.ACHIEVEMENT.TRIPLE]);
+
         Assert.InRange(balance.GetGachaCharacter(), 2, 21);
         Assert.Equal(0, balance.GetMysteryBoxScript());
     }
@@ -381,6 +405,11 @@ public class BalanceControllerTests
         Assert.Equal(1, TimeRewardController.GetInstance().m_iReward);
         Assert.True(TimeRewardController.GetInstance().m_lRemainTicks > 0);
         Assert.InRange(balance.UpdateTimeReward(), 20, 65);
+
+        GooglePlayGamesCloud.m_bOnline = false;
+        balance.ReceiveReward();
+        World.Start(false, true);
+        Assert.Equal(2, Sync.iReward);
     }
 
     // Job 14
@@ -417,6 +446,10 @@ public class BalanceControllerTests
         Assert.Equal('\x1', balance.m_baPlayers[6]);
         Assert.True(balance.CheckHasEvent(1));
         Assert.Equal(1, balance.SyncQuestStep(0));
+
+        balance = World.Start(false, true);
+        Assert.Equal(2, Sync.iLevel);
+        Assert.Equal('\x1', balance.m_baPlayers[6]);
     }
 
     [Fact]

@@ -14,7 +14,7 @@ static class World
     public static readonly string PrefsPath = Path.Combine(Dir, "PlayerPrefs.json");
     public static readonly string CloudDir = Path.Combine(Dir, "cloud");
 
-    public static BalanceController Start(bool bClearPrefs = true, bool bClearCloud = true)
+    public static BalanceController Start(bool bClearPrefs = true, bool bClearCloud = true, bool bOnline = true)
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
@@ -28,7 +28,7 @@ static class World
             PlayerPrefs.DeleteAll();
         if (bClearCloud && Directory.Exists(CloudDir))
             Directory.Delete(CloudDir, true);
-        GooglePlayGamesCloud.m_bOnline = true;
+        GooglePlayGamesCloud.m_bOnline = bOnline;
 
         BalanceController balance = BalanceController.Instance;
         balance.gameObject.SendMessage("Start");

@@ -392,7 +392,7 @@ public class BalanceController : MonoBehaviour
         SyncQuestData();
         SyncEventData();
 
-        UpdateSaveDate(true, false);
+        UpdateSaveDate(true, true);
         SumupNotOwnedCharacterType();
 
         m_bDidReceiveBalance = false;
@@ -653,7 +653,7 @@ public class BalanceController : MonoBehaviour
                 SyncQuestData();
                 SyncEventData();
 
-                UpdateSaveDate(true, false);
+                UpdateSaveDate(true, true);
                 SumupNotOwnedCharacterType();
                 UpdateLeaderBoardStar();
 
@@ -732,7 +732,7 @@ public class BalanceController : MonoBehaviour
 
             m_SaveData.m_iSyncRev = m_SyncData.iRev;
 
-            UpdateSaveDate(true, false);
+            UpdateSaveDate(true, true);
 
             Debug.Log("Sync type : " + m_eSyncType.ToString());
             DiscoverRewardScene(true);
@@ -1025,7 +1025,7 @@ public class BalanceController : MonoBehaviour
             IncreaseSyncRev();
             UpdateSaveDate(true, true);
 
-            int iOwnedStars = SumupOwnedStars();
+            int iOwnedStars = GetSumupStars();
             if (iOwnedStars >= 16)
             {
                 AchievementController.GetInstance().UpdateAchievements(AchievementController.ACHIEVEMENT.JADE);
@@ -1509,6 +1509,9 @@ public class BalanceController : MonoBehaviour
     public bool ExchangeStarPrice(int iChar)
     {
         int iNeedStars = COST_STAR_UPGRADE[iChar] - GetStarCounts();
+        if (iNeedStars <= 0)
+            return false;
+
         int iPrice = GetPiggyCostFromStar(iNeedStars);
         if (m_SaveData.m_iGold < iPrice)
         {
@@ -1722,7 +1725,7 @@ public class BalanceController : MonoBehaviour
             AchievementController.GetInstance().UpdateLeaderBoard(AchievementController.LEADER_BOARD.MAX_LEVEL, m_SyncData.iLevel);
 
             IncreaseSyncRev();
-            UpdateSaveDate(true, false);
+            UpdateSaveDate(true, true);
         }
         else
         {
@@ -1924,7 +1927,7 @@ public class BalanceController : MonoBehaviour
         m_SyncData.Reward = systemTime.AddHours(4.0).Ticks;
         m_SyncData.iReward += 1;
         IncreaseSyncRev();
-        UpdateSaveDate(true, false);
+        UpdateSaveDate(true, true);
         GoogleSyncDataWithCloud(SYNC_TYPE.TIME_REWARD);
     }
 
