@@ -8,7 +8,6 @@ public class BalanceControllerTests
     private static GameSaveData Save { get { return BalanceController.SaveData; } }
     private static GameSyncData Sync { get { return BalanceController.SyncData; } }
 
-    // Job 1
     [Fact]
     public void Start_OnEmptyPrefs_SetsUpANewGameAndStoresItInTheCloud()
     {
@@ -35,7 +34,6 @@ public class BalanceControllerTests
         Assert.Equal(500, Save.m_iGold);
     }
 
-    // Job 2
     [Fact]
     public void UpdateSaveDate_WritesEncryptedPrefsOnTheNextUpdateAndTheNextStartReadsThemBack()
     {
@@ -95,7 +93,6 @@ public class BalanceControllerTests
         Assert.Equal(9, Save.m_iStars);
     }
 
-    // Job 3
     [Fact]
     public void Stamina_IsSpentToPlayAndRegeneratedHourlyOnTheSceneShowing()
     {
@@ -136,7 +133,6 @@ public class BalanceControllerTests
         Assert.False(CityMapController.GetInstance().m_bStaminaFull);
     }
 
-    // Job 4
     [Fact]
     public void Gold_IsCappedSpentOnlyWhenHeldAndFormatted()
     {
@@ -153,7 +149,6 @@ public class BalanceControllerTests
         Assert.Equal(BalanceController.MAX_GOLD, Save.m_iGold);
     }
 
-    // Job 5
     [Fact]
     public void UpgradeGold_IsCappedAndNotSpentWhenShort()
     {
@@ -168,7 +163,6 @@ public class BalanceControllerTests
         Assert.Equal(BalanceController.MAX_UPGRADE_GOLD, Save.m_iUpgradeGold);
     }
 
-    // Job 6
     [Fact]
     public void Stars_AreCountedCappedSpentAndBoughtWithGold()
     {
@@ -194,7 +188,6 @@ public class BalanceControllerTests
         Assert.Equal(BalanceController.MAX_STAR, balance.GetStarCounts());
     }
 
-    // Job 7
     [Fact]
     public void SyncLifeTime_KeepsTheTopScoresOfAStageWithTheirPlayers()
     {
@@ -209,7 +202,6 @@ public class BalanceControllerTests
         Assert.Equal(0UL, Save.m_lHighScores[1, 0]);
     }
 
-    // Job 8
     [Fact]
     public void SyncExpTime_LevelsUpThroughLevelScriptToMaxLevel()
     {
@@ -232,7 +224,6 @@ public class BalanceControllerTests
         Assert.Equal(BalanceController.MAX_LEVEL, Sync.iLevel);
     }
 
-    // Job 9
     [Fact]
     public void Quests_CompleteAtTheTablesCountAndSumTheirRewards()
     {
@@ -276,7 +267,6 @@ public class BalanceControllerTests
         Assert.False(balance.CheckHasEvent(BalanceController.MAX_EVENT));
     }
 
-    // Job 10
     [Fact]
     public void SaveSyncUnlockPlayer_UnlocksTheAvatarWhereverItShows()
     {
@@ -322,7 +312,6 @@ public class BalanceControllerTests
         Assert.Equal(0, balance.GetMysteryBoxScript());
     }
 
-    // Job 11
     [Fact]
     public void Equipment_FillsUpAndRanksTheAvatarUp()
     {
@@ -362,7 +351,6 @@ public class BalanceControllerTests
         Assert.Equal('\x4', balance.m_baPlayers[5]);
     }
 
-    // Job 12
     [Fact]
     public void UpdateLeaderBoardStar_SortsTheTeamByRankItemsAndRatios()
     {
@@ -389,7 +377,6 @@ public class BalanceControllerTests
         Assert.Equal(1.2f * 1.2f, balance.CalcAllRatioWithLuckyCategory(2, 1));
     }
 
-    // Job 13
     [Fact]
     public void ReceiveReward_StartsTheFourHourTimerAndSyncsIt()
     {
@@ -412,7 +399,6 @@ public class BalanceControllerTests
         Assert.Equal(2, Sync.iReward);
     }
 
-    // Job 14
     [Fact]
     public void SpecialEvents_AreUnlockedIntoTheSyncData()
     {
@@ -426,7 +412,6 @@ public class BalanceControllerTests
         Assert.Equal('\0', Sync.Event[2]);
     }
 
-    // Job 15
     [Fact]
     public void CloudSync_StoresLocalChangesAndAFreshInstallTakesThem()
     {
@@ -509,7 +494,6 @@ public class BalanceControllerTests
         Assert.Equal(2, Save.m_iSyncRev);
     }
 
-    // Job 16
     [Fact]
     public void ResetProgress_StartsOverAndStoresTheResetStateInTheCloud()
     {
@@ -533,7 +517,6 @@ public class BalanceControllerTests
         Assert.Equal(1, Sync.iLevel);
     }
 
-    // Job 17
     [Fact]
     public void OnApplicationPause_RegeneratesStaminaForTheTimeAway()
     {
