@@ -532,7 +532,7 @@ public class BalanceControllerTests
     }
 
     [Fact]
-    public void RegenStartmina_FillsStaminaAfterADayOrTwoAway()
+    public void RegenStamina_FillsStaminaAfterADayOrTwoAway()
     {
         BalanceController balance = World.Start();
         long[] laAway = new long[] { TimeSpan.FromHours(24).Ticks, TimeSpan.FromDays(2).Ticks };

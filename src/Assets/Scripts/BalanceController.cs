@@ -133,7 +133,7 @@ public class BalanceController : MonoBehaviour
     float m_fTickTimer = 0.0f;
     private long m_lLastCheckTick = 0;
 
-    private List<int> m_baAchieves = new List<int>();
+    private List<int> m_baCandidates = new List<int>();
     private List<int> m_baAllStages = new List<int>();
     private List<int> m_baAllStages8 = new List<int>();
     private List<int> m_baStages = new List<int>();
@@ -357,7 +357,7 @@ public class BalanceController : MonoBehaviour
             }
         }
 
-        UpdateDevice();
+        UpdateSyncTimer();
     }
 
     void CheckLastSavedTick()
@@ -373,7 +373,7 @@ public class BalanceController : MonoBehaviour
         if (m_fGoldMagnetTimer > 0.0f)
             m_fGoldMagnetTimer = Mathf.Max(m_fGoldMagnetTimer - (float)seconds, 0.0f);
 
-        RegenStartmina();
+        RegenStamina();
     }
 
     public void SetInitialData()
@@ -545,7 +545,7 @@ public class BalanceController : MonoBehaviour
         }
     }
 
-    private void UpdateDevice()
+    private void UpdateSyncTimer()
     {
         if (m_eSyncStatus == SYNC_STATUS.PENDING_LOAD || m_eSyncStatus == SYNC_STATUS.PENDING_STORE)
         {
@@ -594,7 +594,7 @@ public class BalanceController : MonoBehaviour
                     {
                         PopupController.GetInstance().PopupOpen(false, true);
                         RewardController.GetInstance().OpenRewardScene(false);
-                        SceneController.GetInstance().ChangeStatehRewardScene();
+                        SceneController.GetInstance().ChangeStateRewardScene();
                     }
                     else if (SceneController.GetInstance().m_eSceneMode == SceneController.SCENE_MODE.SCENE_REWARD)
                     {
@@ -932,7 +932,7 @@ public class BalanceController : MonoBehaviour
 
     public int GetGachaCharacter()
     {
-        int iNumStage1 = m_baAllStages.Count + m_baAllStages8.Count;
+        int iNumAllStages = m_baAllStages.Count + m_baAllStages8.Count;
         int iSumStage = SumupOwnedCharacterType();
         if (iSumStage == 0)
         {
@@ -946,7 +946,7 @@ public class BalanceController : MonoBehaviour
             return m_baStages[idx];
         }
 
-        float fRatio = Mathf.Pow(0.9f, (float)iSumStage) * (iNumStage1 - iSumStage) / iNumStage1;
+        float fRatio = Mathf.Pow(0.9f, (float)iSumStage) * (iNumAllStages - iSumStage) / iNumAllStages;
         float fDice = Random.Range(0.0f, 1.00f);
         bool bSpecial = Random.Range(0.0f, 1.0f) < 0.0001f ? true : false;
 
@@ -1061,7 +1061,7 @@ public class BalanceController : MonoBehaviour
 
     public int SelectRandomCharacter()
     {
-        m_baAchieves.Clear();
+        m_baCandidates.Clear();
         for (int i = 0; i < AvatarScript.GetInstance().m_saInfo.Count; ++i)
         {
             if (m_baPlayers[i] != 1)
@@ -1069,15 +1069,15 @@ public class BalanceController : MonoBehaviour
 
             if (AvatarScript.GetInstance().m_saInfo[i].m_iStage != 0)
             {
-                m_baAchieves.Add(i);
+                m_baCandidates.Add(i);
             }
         }
 
-        if (m_baAchieves.Count == 0)
+        if (m_baCandidates.Count == 0)
             return 0;
 
-        int idx = Random.Range(0, m_baAchieves.Count);
-        return m_baAchieves[idx];
+        int idx = Random.Range(0, m_baCandidates.Count);
+        return m_baCandidates[idx];
     }
 
     public void AddGold(int iAmount, bool bImmediate)
@@ -1112,16 +1112,16 @@ public class BalanceController : MonoBehaviour
         if (m_baPlayers[iChar] == '\0' || m_baPlayers[iChar] == '\x4')
             return;
 
-        int GetItemLvl = SumupOwnedItemLvl(m_baEquips[iChar] - (int)EQUIPMENTS.NONE);
-        if (GetItemLvl < 4)
+        int iItemLvl = SumupOwnedItemLvl(m_baEquips[iChar] - (int)EQUIPMENTS.NONE);
+        if (iItemLvl < 4)
             return;
 
-        int iEqResult = m_baPlayers[iChar] - '\x1';
-        iEqResult = iEqResult + 1;
-        if (iEqResult > 0 && iEqResult <= 3)
+        int iNewRank = m_baPlayers[iChar] - '\x1';
+        iNewRank = iNewRank + 1;
+        if (iNewRank > 0 && iNewRank <= 3)
         {
             m_baPlayers[iChar] = (char)1;
-            m_baPlayers[iChar] += (char)iEqResult;
+            m_baPlayers[iChar] += (char)iNewRank;
 
             m_baEquips[iChar] = (char)0;
 
@@ -1135,7 +1135,7 @@ public class BalanceController : MonoBehaviour
             GoogleIGAWorks igaWorks = GoogleIGAWorks.GetInstance();
 
             string sDeltaPurchase = "DeltaPurchase_";
-            igaWorks.Session_Event_Multi(sDeltaPurchase + iEqResult.ToString());
+            igaWorks.Session_Event_Multi(sDeltaPurchase + iNewRank.ToString());
         }
     }
 
@@ -1295,7 +1295,7 @@ public class BalanceController : MonoBehaviour
         EMERALD
     }
 
-    private int AvgLevlWithSamePlayer(TeamData a, TeamData b)
+    private int CompareTeamData(TeamData a, TeamData b)
     {
         if (a.iPlayer > b.iPlayer)
             return -1;
@@ -1448,7 +1448,7 @@ public class BalanceController : MonoBehaviour
             m_Team.Add(td);
         }
 
-        m_Team.Sort(AvgLevlWithSamePlayer);
+        m_Team.Sort(CompareTeamData);
     }
 
     public int GetSumupStars()
@@ -1550,9 +1550,9 @@ public class BalanceController : MonoBehaviour
         m_fChangeTitleTimer = (float)value.TotalSeconds;
     }
 
-    public void SyncStaminaTimingCheck(int stamina, bool bimgFull)
+    public void SyncStaminaTimingCheck(int stamina, bool bFull)
     {
-        if (bimgFull == true)
+        if (bFull == true)
         {
             m_SaveData.m_iStamina += stamina;
             if (m_SaveData.m_iStamina > MAX_FULL_STAMINA)
@@ -1572,7 +1572,7 @@ public class BalanceController : MonoBehaviour
         UpdateSaveDate(true, false);
     }
 
-    private void RegenStartmina()
+    private void RegenStamina()
     {
         if (m_SaveData.m_iStamina > MAX_STAMINA)
         {

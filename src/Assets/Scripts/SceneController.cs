@@ -13,7 +13,7 @@ public class SceneController : MonoSingleton<SceneController>
     }
     public SCENE_MODE m_eSceneMode = SCENE_MODE.SCENE_TITLE;
 
-    public void ChangeStatehRewardScene()
+    public void ChangeStateRewardScene()
     {
         m_eSceneMode = SCENE_MODE.SCENE_REWARD;
         Debug.Log("SceneController : " + m_eSceneMode);
