@@ -112,11 +112,6 @@ namespace UnityEngine
         {
             return (float)System.Math.Pow(f, p);
         }
-
-        public static int CeilToInt(float f)
-        {
-            return (int)System.Math.Ceiling(f);
-        }
     }
 
     public static class Random

@@ -371,7 +371,7 @@ public class BalanceController : MonoBehaviour
         long seconds = (m_lCurrentTick - m_SaveData.m_lLastSaveTick) / 10000000;
 
         if (m_fGoldMagnetTimer > 0.0f)
-            m_fGoldMagnetTimer = Mathf.Max(m_fGoldMagnetTimer - (float)seconds, 0.0f);
+            m_fGoldMagnetTimer = Mathf.Max(m_fGoldMagnetTimer - seconds, 0.0f);
 
         RegenStamina();
     }
@@ -666,7 +666,7 @@ public class BalanceController : MonoBehaviour
             }
             else if (m_SaveData.m_iSyncRev > m_LoadData.iRev)
             {
-                Debug.Log("Cloud data is older than the last sync (SYNC REV : " + m_SaveData.m_iSyncRev.ToString() + ", CLOUD REV : " + m_LoadData.iRev);
+                Debug.Log("Cloud data is older than the last sync (SYNC REV : " + m_SaveData.m_iSyncRev + ", CLOUD REV : " + m_LoadData.iRev);
             }
             else if (m_SaveData.m_iSyncRev == m_LoadData.iRev)
             {
@@ -734,7 +734,7 @@ public class BalanceController : MonoBehaviour
 
             UpdateSaveDate(true, true);
 
-            Debug.Log("Sync type : " + m_eSyncType.ToString());
+            Debug.Log("Sync type : " + m_eSyncType);
             DiscoverRewardScene(true);
         }
         else
@@ -751,10 +751,7 @@ public class BalanceController : MonoBehaviour
         if (money == 0)
             return "0";
 
-        StringBuilder sb = new StringBuilder();
-        sb.Append(string.Format("{0:n0}", money));
-
-        return sb.ToString();
+        return string.Format("{0:n0}", money);
     }
 
     public void InitCloudSync()
@@ -936,8 +933,8 @@ public class BalanceController : MonoBehaviour
         int iSumStage = SumupOwnedCharacterType();
         if (iSumStage == 0)
         {
-            int[] iaRareItem = new int[3] { 10, 20, 25 };
-            return iaRareItem[Random.Range(0, 3)];
+            int[] iaRareItem = new int[] { 10, 20, 25 };
+            return iaRareItem[Random.Range(0, iaRareItem.Length)];
         }
 
         if (SumupNotOwnedCharacterType() <= 0)
@@ -946,9 +943,9 @@ public class BalanceController : MonoBehaviour
             return m_baStages[idx];
         }
 
-        float fRatio = Mathf.Pow(0.9f, (float)iSumStage) * (iNumAllStages - iSumStage) / iNumAllStages;
+        float fRatio = Mathf.Pow(0.9f, iSumStage) * (iNumAllStages - iSumStage) / iNumAllStages;
         float fDice = Random.Range(0.0f, 1.00f);
-        bool bSpecial = Random.Range(0.0f, 1.0f) < 0.0001f ? true : false;
+        bool bSpecial = Random.Range(0.0f, 1.0f) < 0.0001f;
 
         int iLastBoxNumber = Random.Range(10, 20);
         if (fDice <= fRatio || iSumStage < 1 || m_SyncData.iRandomBox >= iLastBoxNumber)
@@ -1112,16 +1109,14 @@ public class BalanceController : MonoBehaviour
         if (m_baPlayers[iChar] == '\0' || m_baPlayers[iChar] == '\x4')
             return;
 
-        int iItemLvl = SumupOwnedItemLvl(m_baEquips[iChar] - (int)EQUIPMENTS.NONE);
+        int iItemLvl = SumupOwnedItemLvl(m_baEquips[iChar]);
         if (iItemLvl < 4)
             return;
 
-        int iNewRank = m_baPlayers[iChar] - '\x1';
-        iNewRank = iNewRank + 1;
+        int iNewRank = m_baPlayers[iChar] - '\x1' + 1;
         if (iNewRank > 0 && iNewRank <= 3)
         {
-            m_baPlayers[iChar] = (char)1;
-            m_baPlayers[iChar] += (char)iNewRank;
+            m_baPlayers[iChar] = (char)(1 + iNewRank);
 
             m_baEquips[iChar] = (char)0;
 
@@ -1132,10 +1127,7 @@ public class BalanceController : MonoBehaviour
 
             AchievementController.GetInstance().UpdateLeaderBoard(AchievementController.LEADER_BOARD.NUMBER_OF_PLAYER, GetSumupStars());
 
-            GoogleIGAWorks igaWorks = GoogleIGAWorks.GetInstance();
-
-            string sDeltaPurchase = "DeltaPurchase_";
-            igaWorks.Session_Event_Multi(sDeltaPurchase + iNewRank.ToString());
+            GoogleIGAWorks.GetInstance().Session_Event_Multi("DeltaPurchase_" + iNewRank);
         }
     }
 
@@ -1271,7 +1263,6 @@ public class BalanceController : MonoBehaviour
         return iRet * 10;
     }
 
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
     public struct TeamData
     {
         public int iIndex;
@@ -1374,7 +1365,7 @@ public class BalanceController : MonoBehaviour
 
     public EQUIPMENTS GetQueueMysteryBox(int iChar)
     {
-        int iEquip = m_baEquips[iChar] - (int)EQUIPMENTS.NONE;
+        int iEquip = m_baEquips[iChar];
 
         List<EQUIPMENTS> eqQueue = new List<EQUIPMENTS>();
         if (!IsWearHat(iEquip))
@@ -1410,7 +1401,7 @@ public class BalanceController : MonoBehaviour
             return;
 
         SaveSyncTimingCheckNumbers();
-        int iEquip = m_baEquips[iChar] - (int)EQUIPMENTS.NONE;
+        int iEquip = m_baEquips[iChar];
         if (iEquip < 0)
         {
             return;
@@ -1418,14 +1409,12 @@ public class BalanceController : MonoBehaviour
 
         if ((iEquip & (int)eEquip) != 0)
         {
-            string sMsg = "Already owned this item.";
-            Debug.Log(sMsg);
+            Debug.Log("Already owned this item.");
             return;
         }
 
         iEquip |= (int)eEquip;
-        m_baEquips[iChar] = (char)0;
-        m_baEquips[iChar] += (char)iEquip;
+        m_baEquips[iChar] = (char)iEquip;
         SaveSyncEquipData();
         UpdateSaveDate(true, true);
     }
@@ -1440,8 +1429,8 @@ public class BalanceController : MonoBehaviour
 
             TeamData td;
             td.iIndex = i;
-            td.iPlayer = m_baPlayers[i] - (int)'\x1';
-            td.iEquip = m_baEquips[i] - (int)EQUIPMENTS.NONE;
+            td.iPlayer = m_baPlayers[i] - '\x1';
+            td.iEquip = m_baEquips[i];
             td.iNumItem = SumupOwnedItemLvl(td.iEquip);
             td.fGoldRatio = CalcGoldRatioWithLuckyCategory(td.iPlayer, td.iEquip);
             td.fStarRatio = CalcStarRatioWithLuckyCategory(td.iPlayer, td.iEquip);
@@ -1453,16 +1442,14 @@ public class BalanceController : MonoBehaviour
 
     public int GetSumupStars()
     {
-        int iTotalStarCounts = (int)EQUIPMENTS.NONE;
-        int iPriceStarGacha = (int)EQUIPMENTS.NONE;
+        int iTotalStarCounts = 0;
 
         for (int i = 0; i < MAX_PLAYER; ++i)
         {
             if (m_baPlayers[i] == 0)
                 continue;
 
-            iPriceStarGacha = m_baPlayers[i] - (int)EQUIPMENTS.NONE;
-            iTotalStarCounts += iPriceStarGacha;
+            iTotalStarCounts += m_baPlayers[i];
         }
 
         return iTotalStarCounts;
@@ -1475,7 +1462,7 @@ public class BalanceController : MonoBehaviour
 
     public int GetPiggyCostFromStar(int iStar)
     {
-        return Mathf.CeilToInt(iStar * 20);
+        return iStar * 20;
     }
 
     public void AddStar(int idx, int iAmount)
@@ -1494,13 +1481,10 @@ public class BalanceController : MonoBehaviour
 
     public bool SpendStar()
     {
-        int iStars = GetStarCounts();
-
-        if (iStars < MIN_STARS_BONUS)
+        if (GetStarCounts() < MIN_STARS_BONUS)
             return false;
 
-        int iCost = MIN_STARS_BONUS;
-        m_SaveData.m_iStars -= iCost;
+        m_SaveData.m_iStars -= MIN_STARS_BONUS;
         UpdateSaveDate(true, false);
 
         return true;
@@ -1744,11 +1728,11 @@ public class BalanceController : MonoBehaviour
         if (m_SyncData.iLevel > 1)
         {
             ulong prev_level_exp = LevelScript.GetInstance().m_vLevels[m_SyncData.iLevel - 1].m_lExp;
-            ratioLevel = (float)(m_SaveData.m_lExp - prev_level_exp) / (float)(LevelScript.GetInstance().m_vLevels[m_SyncData.iLevel].m_lExp - prev_level_exp);
+            ratioLevel = (float)(m_SaveData.m_lExp - prev_level_exp) / (LevelScript.GetInstance().m_vLevels[m_SyncData.iLevel].m_lExp - prev_level_exp);
         }
         else
         {
-            ratioLevel = (float)m_SaveData.m_lExp / (float)LevelScript.GetInstance().m_vLevels[m_SyncData.iLevel].m_lExp;
+            ratioLevel = (float)m_SaveData.m_lExp / LevelScript.GetInstance().m_vLevels[m_SyncData.iLevel].m_lExp;
         }
 
         if (ratioLevel > 1.00f)
@@ -1805,8 +1789,7 @@ public class BalanceController : MonoBehaviour
             return;
 
         /* 진행도 = 진행 퀘스트 인덱스 */
-        m_baQuests[index] = '\x1';
-        m_baQuests[index] += (char)iProgress;
+        m_baQuests[index] = (char)('\x1' + iProgress);
         m_SaveData.m_iQuestValue[index] = 0;
 
         UpdateSyncData(index, false);
@@ -1915,10 +1898,7 @@ public class BalanceController : MonoBehaviour
 
     public long GetRemainReward()
     {
-        System.DateTime systemTime = InternetTime.UTCGetTime();
-        long lTickDiff = m_SyncData.Reward - systemTime.Ticks;
-
-        return lTickDiff;
+        return m_SyncData.Reward - InternetTime.UTCGetTime().Ticks;
     }
 
     public void ReceiveReward()
@@ -1933,8 +1913,7 @@ public class BalanceController : MonoBehaviour
 
     public int UpdateTimeReward()
     {
-        int iRet = Random.Range(20, 66);
-        return iRet;
+        return Random.Range(20, 66);
     }
 
     public void SaveSyncEventData()
