@@ -281,7 +281,7 @@ public class BalanceController : MonoBehaviour
     {
         if (pause)
         {
-            m_SaveData.m_lLastSaveTick = m_lCurrentTick + (long)(m_fTickTimer * 1E7f);
+            m_SaveData.m_lLastSaveTick = m_lCurrentTick + (long)(m_fTickTimer * System.TimeSpan.TicksPerSecond);
 
             m_lCurrentTick = m_SaveData.m_lLastSaveTick;
             m_fTickTimer = 0.0f;
@@ -368,7 +368,7 @@ public class BalanceController : MonoBehaviour
         if (m_lCurrentTick <= m_SaveData.m_lLastSaveTick)
             return;
 
-        long seconds = (m_lCurrentTick - m_SaveData.m_lLastSaveTick) / 10000000;
+        long seconds = (m_lCurrentTick - m_SaveData.m_lLastSaveTick) / System.TimeSpan.TicksPerSecond;
 
         if (m_fGoldMagnetTimer > 0.0f)
             m_fGoldMagnetTimer = Mathf.Max(m_fGoldMagnetTimer - seconds, 0.0f);
@@ -477,7 +477,7 @@ public class BalanceController : MonoBehaviour
 
         m_SaveData.UpdateToTable();
 
-        EncryptedPlayerPrefs.SetString("_LastSaveTick", (m_lCurrentTick + (long)(m_fTickTimer * 1E7f)).ToString());
+        EncryptedPlayerPrefs.SetString("_LastSaveTick", (m_lCurrentTick + (long)(m_fTickTimer * System.TimeSpan.TicksPerSecond)).ToString());
 
         EncryptedPlayerPrefs.SetFloat("_GoldMagnet", m_fGoldMagnetTimer);
 
